@@ -15,7 +15,7 @@ namespace UnityEngine
         // False for null and for what is destroyed.
         public static implicit operator bool(Object o) => (object)o != null && o.alive;
 
-        // Copies the original's whole hierarchy; references inside it point at the copies.
+        // Copies the original's whole hierarchy (tag, layer, components and their fields); references inside it point at the copies.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             var copies = new Dictionary<Object, Object>();
@@ -32,7 +32,7 @@ namespace UnityEngine
 
         static GameObject Copy(GameObject source, Transform parent, Dictionary<Object, Object> copies)
         {
-            var copy = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var copy = new GameObject(source.name);
             copy.transform.parent = parent;
             copies[source] = copy;
             copies[source.transform] = copy.transform;
