@@ -149,10 +149,10 @@ public class DinoGame : MonoBehaviour {
         {
             //Find a random wall and remove it.
             GameObject[] walls = GameObject.FindGameObjectsWithTag("Wall");
-            int assist = Random.Range(0, walls.Length);
-            Vector2 wallPos = walls[assist].transform.position;
+            int wallIndex = Random.Range(0, walls.Length);
+            Vector2 wallPos = walls[wallIndex].transform.position;
             Vector2 pos = wallPos;
-            Destroy(walls[assist]);
+            Destroy(walls[wallIndex]);
             Instantiate(floor, pos + new Vector2(0f, -0.5f), Quaternion.identity);
 
             //Generate walls around new floor.

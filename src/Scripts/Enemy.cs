@@ -10,7 +10,7 @@ public class Enemy : MonoBehaviour {
     //Nav vars.
     public float speed;
     private Vector2 movement, target;
-    private float assist;
+    private float reactionTime;
 
     //Phys vars.
     private Vector2 velocity;
@@ -123,7 +123,7 @@ public class Enemy : MonoBehaviour {
         else
         {
             phys.velocity = Vector2.zero;
-            assist = Random.Range(0.5f, 1.25f);
+            reactionTime = Random.Range(0.5f, 1.25f);
             anim.speed = 0f;
         }
 	}
@@ -139,9 +139,9 @@ public class Enemy : MonoBehaviour {
 
     private void Goblin ()
     {
-        assist -= 1f * Time.deltaTime;
-        if (!Physics2D.Linecast(transform.position, player.head.position, 1 << LayerMask.NameToLayer("Terrain")) && Vector2.Distance(transform.position, player.head.position) < 6f && assist < 0f) target = player.head.position;
-        if (assist > 0f) target = transform.position;
+        reactionTime -= 1f * Time.deltaTime;
+        if (!Physics2D.Linecast(transform.position, player.head.position, 1 << LayerMask.NameToLayer("Terrain")) && Vector2.Distance(transform.position, player.head.position) < 6f && reactionTime < 0f) target = player.head.position;
+        if (reactionTime > 0f) target = transform.position;
         if (target.magnitude > 0f && Vector2.Distance(transform.position, target) > 0.25f)
         {
             aim.LookAt(target);
@@ -155,8 +155,8 @@ public class Enemy : MonoBehaviour {
 
     private void Cyclops()
     {
-        assist -= 1f * Time.deltaTime;
-        if (!Physics2D.Linecast(transform.position, player.transform.position, 1 << LayerMask.NameToLayer("Terrain")) && Vector2.Distance(transform.position, player.transform.position) < 6f && assist < 0f) target = player.transform.position;
+        reactionTime -= 1f * Time.deltaTime;
+        if (!Physics2D.Linecast(transform.position, player.transform.position, 1 << LayerMask.NameToLayer("Terrain")) && Vector2.Distance(transform.position, player.transform.position) < 6f && reactionTime < 0f) target = player.transform.position;
         if (Vector2.Distance(transform.position, player.transform.position) < 1.25) target = transform.position;
         if (target.magnitude > 0f && Vector2.Distance(transform.position, target) > 0.25f)
         {
